@@ -215,6 +215,7 @@ public class DtmBo : BaseBo
 		{
 			helpfname = DeviceDescriptor.DefHelpFilename.Replace("$(LCID)", DTMModule.LanguageId.ToString("X"));
 		}
+		HelpFile = helpfname;
 	}
 
 	#endregion

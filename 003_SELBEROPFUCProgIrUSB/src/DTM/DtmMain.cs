@@ -304,6 +304,22 @@ namespace SELBERO.PF.UCProgIrUSB.DTM
 		    return (true);
 		}
 
+		/// <summary>
+		/// The device catalogue of the DTM: one UCProgIrDeviceDescriptor per Device element.
+		/// </summary>
+		protected override DeviceDescriptorList NewDeviceDescriptorList (string datapath)
+		{
+			return (new UCProgIrDeviceDescriptorList (datapath));
+		}
+
+		/// <summary>
+		/// The catalogue entry of one device type.
+		/// </summary>
+		protected override DeviceTypeInfo GetDTMInfo (string devname, DeviceDescriptor devdesc, string datapath)
+		{
+			return (DtmConsts.GetDTMInfo (devname, devdesc, datapath));
+		}
+
 		#endregion
 
 		#region IDtm2 implementation
