@@ -59,7 +59,7 @@ namespace UCProgIrUSB.Tests
             using (TestFrame frame = new TestFrame(TestFrame.DefaultDevice + "param 10 01 01\n"))
             {
                 Validation validation = new Validation(frame, new byte[] { 0x23, 0xA1, 0, 1, 2 }, 0x10, 0x14);
-                Assert.Equal(new[] { "verdict True" }, validation.Events);
+                Assert.Equal(new[] { "verdict True" }, validation.Seen);
                 Assert.Equal(new[] { "16: 01 01", "20: 00 00" }, validation.Callbacks);
                 Assert.Equal(0, validation.Disconnects);
             }
@@ -71,7 +71,7 @@ namespace UCProgIrUSB.Tests
             using (TestFrame frame = new TestFrame())
             {
                 Validation validation = new Validation(frame, new byte[] { 0x23, 0xA1, 0, 9, 2 });
-                Assert.Equal(new[] { "message The device UC-PROG-IR is not compatible: Device ID2(1) invalid", "verdict False" }, validation.Events);
+                Assert.Equal(new[] { "message The device UC-PROG-IR is not compatible: Device ID2(1) invalid", "verdict False" }, validation.Seen);
                 Assert.Equal(1, validation.Disconnects);
             }
         }
@@ -82,12 +82,12 @@ namespace UCProgIrUSB.Tests
             using (TestFrame frame = new TestFrame("adapter A1\nparam 0B 23 A1\n"))
             {
                 Validation validation = new Validation(frame, new byte[] { 0x23, 0xA1, 0, 1, 2 });
-                Assert.Equal("message The device UC-PROG-IR is not compatible: UC-Prog-Ir error: SSP error: 261", validation.Events[0]);
+                Assert.Equal("message The device UC-PROG-IR is not compatible: UC-Prog-Ir error: SSP error: 261", validation.Seen[0]);
             }
             using (TestFrame frame = new TestFrame("adapter A1\nparam 0B 23\nparam 0C 00 01 02\n"))
             {
                 Validation validation = new Validation(frame, new byte[] { 0x23, 0xA1, 0, 1, 2 });
-                Assert.Equal("message The device UC-PROG-IR is not compatible: DataResponse error: VENDOR_ID Invalid datalength 1 expected 2", validation.Events[0]);
+                Assert.Equal("message The device UC-PROG-IR is not compatible: DataResponse error: VENDOR_ID Invalid datalength 1 expected 2", validation.Seen[0]);
             }
         }
 
@@ -109,7 +109,7 @@ namespace UCProgIrUSB.Tests
         /// </summary>
         class Validation : CWBaseDTM, ITransactionCallback
         {
-            public readonly List<string> Events = new List<string>();
+            public readonly List<string> Seen = new List<string>();
             public readonly List<string> Callbacks = new List<string>();
             public int Disconnects;
 
@@ -128,7 +128,7 @@ namespace UCProgIrUSB.Tests
                     validator.OnTransactionResponse(frame.Transaction((UCProgIrBaseTransactionInfo)tinfo));
                 }
                 validator.OnTransactionBlockStateChange(new TransactionBlock(queue), TBLOCK_STATE.TBLOCK_FINISHED);
-                frame.Messages.ForEach(m => Events.Add(m.StartsWith("verdict") ? m : "message " + m));
+                frame.Messages.ForEach(m => Seen.Add(m.StartsWith("verdict") ? m : "message " + m));
             }
 
             public override string DtmDataPath

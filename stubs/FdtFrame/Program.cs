@@ -33,6 +33,7 @@ namespace FdtFrame
         private UCProgIrXMLConverter m_Converter;
         private CWBaseComm m_ChildComm = new CWBaseComm();
         private List<string> m_Children = new List<string>();
+        private List<Form> m_Windows = new List<Form>();
         private Dictionary<string, string> m_Responses = new Dictionary<string, string>();
         private int m_InvokeId;
         private string m_LastScan = "";
@@ -74,6 +75,10 @@ namespace FdtFrame
             if ((m_Dtm != null) && !m_Released)
             {
                 Release();
+            }
+            foreach (Form form in m_Windows.ToArray())
+            {
+                form.Invoke(new MethodInvoker(form.Close));
             }
             Print("quit");
             return 0;
@@ -193,6 +198,11 @@ namespace FdtFrame
                     form.ClientSize = new System.Drawing.Size(Math.Max(control.Width, 640), Math.Max(control.Height, 400));
                     form.Controls.Add(control);
                     form.Shown += (sender, e) => shown.Set();
+                    form.FormClosed += (sender, e) => { lock (m_Windows) { m_Windows.Remove(form); } };
+                    lock (m_Windows)
+                    {
+                        m_Windows.Add(form);
+                    }
                     Application.Run(form);
                 }
                 catch (Exception ex)
