@@ -34,6 +34,7 @@ namespace FdtFrame
         private CWBaseComm m_ChildComm = new CWBaseComm();
         private List<string> m_Children = new List<string>();
         private List<Form> m_Windows = new List<Form>();
+        private Control m_GuiHost;
         private Dictionary<string, string> m_Responses = new Dictionary<string, string>();
         private int m_InvokeId;
         private string m_LastScan = "";
@@ -76,9 +77,16 @@ namespace FdtFrame
             {
                 Release();
             }
-            foreach (Form form in m_Windows.ToArray())
+            if (m_GuiHost != null)
             {
-                form.Invoke(new MethodInvoker(form.Close));
+                m_GuiHost.Invoke(new MethodInvoker(() =>
+                {
+                    foreach (Form form in m_Windows.ToArray())
+                    {
+                        form.Close();
+                    }
+                    Application.ExitThread();
+                }));
             }
             Print("quit");
             return 0;
@@ -186,7 +194,7 @@ namespace FdtFrame
                 return;
             }
             ManualResetEvent shown = new ManualResetEvent(false);
-            Thread gui = new Thread(() =>
+            GuiHost().BeginInvoke(new MethodInvoker(() =>
             {
                 try
                 {
@@ -198,24 +206,42 @@ namespace FdtFrame
                     form.ClientSize = new System.Drawing.Size(Math.Max(control.Width, 640), Math.Max(control.Height, 400));
                     form.Controls.Add(control);
                     form.Shown += (sender, e) => shown.Set();
-                    form.FormClosed += (sender, e) => { lock (m_Windows) { m_Windows.Remove(form); } };
-                    lock (m_Windows)
-                    {
-                        m_Windows.Add(form);
-                    }
-                    Application.Run(form);
+                    form.FormClosed += (sender, e) => m_Windows.Remove(form);
+                    m_Windows.Add(form);
+                    form.Show();
                 }
                 catch (Exception ex)
                 {
                     Print("error: " + ex.Message);
                     shown.Set();
                 }
-            });
-            gui.SetApartmentState(ApartmentState.STA);
-            gui.IsBackground = true;
-            gui.Start();
+            }));
             shown.WaitOne(CRESPONSE_TIMEOUT_MS);
             Print("gui " + functionId + ": " + type.Name);
+        }
+
+        /// <summary>
+        /// The one GUI thread all windows share (Mono's Windows Forms wants a single one), started
+        /// with the first window.
+        /// </summary>
+        private Control GuiHost()
+        {
+            if (m_GuiHost == null)
+            {
+                ManualResetEvent ready = new ManualResetEvent(false);
+                Thread gui = new Thread(() =>
+                {
+                    m_GuiHost = new Control();
+                    m_GuiHost.CreateControl();
+                    ready.Set();
+                    Application.Run();
+                });
+                gui.SetApartmentState(ApartmentState.STA);
+                gui.IsBackground = true;
+                gui.Start();
+                ready.WaitOne();
+            }
+            return m_GuiHost;
         }
 
         private Type FindProgId(string progid)
@@ -277,7 +303,11 @@ namespace FdtFrame
             string invokeId = NextInvokeId();
             m_Channel.ConnectRequest(this, invokeId, UCProgIrConsts.CPROTID_UCPROGIR, m_Converter.ConnectRequest());
             string response = WaitResponse(invokeId);
-            XmlAttributeValue(response, "communicationReference", value => m_ChildComm.CommunicationReference = value);
+            string commref = AttributeValue(response, "communicationReference");
+            if (commref != null)
+            {
+                m_ChildComm.CommunicationReference = commref;
+            }
             Print("connect: " + OneLine(response));
         }
 
@@ -443,14 +473,18 @@ namespace FdtFrame
             return BaseFunctions.ConvertStringToByteArray(string.Join(" ", words, start, words.Length - start));
         }
 
-        private static void XmlAttributeValue(string xml, string name, Action<string> use)
+        /// <summary>
+        /// The value of the first attribute of that name in the XML text, null when there is none.
+        /// </summary>
+        private static string AttributeValue(string xml, string name)
         {
             int pos = xml.IndexOf(name + "=\"");
-            if (pos >= 0)
+            if (pos < 0)
             {
-                pos += name.Length + 2;
-                use(xml.Substring(pos, xml.IndexOf('"', pos) - pos));
+                return null;
             }
+            pos += name.Length + 2;
+            return xml.Substring(pos, xml.IndexOf('"', pos) - pos);
         }
 
         private static string OneLine(string text)
