@@ -96,12 +96,6 @@ namespace CWGenericBase
         {
             m_Components[name] = component;
         }
-
-        public object GetComponent(string name)
-        {
-            object component;
-            return m_Components.TryGetValue(name, out component) ? component : null;
-        }
     }
     #endregion
 
@@ -153,14 +147,6 @@ namespace CWGenericBase
         public static void UnregisterAll(string key, string classid)
         {
             Registry.CurrentUser.DeleteSubKeyTree(CREG_CLASSES + classid + "}", false);
-        }
-
-        public static bool IsRegistered(string classid)
-        {
-            using (RegistryKey regkey = Registry.CurrentUser.OpenSubKey(CREG_CLASSES + classid + CREG_DTMCATEGORY))
-            {
-                return regkey != null;
-            }
         }
         #endregion
 

@@ -203,19 +203,7 @@ namespace CWGenericBase
         /// </summary>
         public bool ScanRequest(string invokeId)
         {
-            lock (m_ScanLock)
-            {
-                m_ActiveScan = invokeId;
-            }
-            bool result = HandleIFdtChannelSubTopology_ScanRequest(invokeId);
-            if (!result)
-            {
-                lock (m_ScanLock)
-                {
-                    m_ActiveScan = (m_ActiveScan == invokeId) ? "" : m_ActiveScan;
-                }
-            }
-            return result;
+            return BeginScan(ref m_ActiveScan, invokeId, () => HandleIFdtChannelSubTopology_ScanRequest(invokeId));
         }
 
         protected virtual bool HandleIFdtChannelSubTopology_ScanRequest(string invokeId)
@@ -225,13 +213,7 @@ namespace CWGenericBase
 
         protected void OnScanResponse(string response)
         {
-            string invokeId;
-            lock (m_ScanLock)
-            {
-                invokeId = m_ActiveScan;
-                m_ActiveScan = "";
-            }
-            SendScanResponse(invokeId, response);
+            EndScan(ref m_ActiveScan, response);
         }
         #endregion
 
@@ -239,19 +221,7 @@ namespace CWGenericBase
 
         public bool ScanRequest(string invokeId, string request)
         {
-            lock (m_ScanLock)
-            {
-                m_ScanInvokeId = invokeId;
-            }
-            bool result = HandleIFdtChannelScan_ScanRequest(invokeId, request);
-            if (!result)
-            {
-                lock (m_ScanLock)
-                {
-                    m_ScanInvokeId = (m_ScanInvokeId == invokeId) ? "" : m_ScanInvokeId;
-                }
-            }
-            return result;
+            return BeginScan(ref m_ScanInvokeId, invokeId, () => HandleIFdtChannelScan_ScanRequest(invokeId, request));
         }
 
         protected virtual bool HandleIFdtChannelScan_ScanRequest(string invokeId, string request)
@@ -261,13 +231,7 @@ namespace CWGenericBase
 
         protected void IFdtChannelScanOnScanResponse(string response)
         {
-            string invokeId;
-            lock (m_ScanLock)
-            {
-                invokeId = m_ScanInvokeId;
-                m_ScanInvokeId = "";
-            }
-            SendScanResponse(invokeId, response);
+            EndScan(ref m_ScanInvokeId, response);
         }
 
         /// <summary>
@@ -290,6 +254,41 @@ namespace CWGenericBase
                 }
             }
             return result;
+        }
+
+        /// <summary>
+        /// Keeps invokeId as the pending scan of that kind while the DTM starts it; a scan the DTM
+        /// refuses is no longer pending.
+        /// </summary>
+        private bool BeginScan(ref string pending, string invokeId, Func<bool> start)
+        {
+            lock (m_ScanLock)
+            {
+                pending = invokeId;
+            }
+            bool result = start();
+            if (!result)
+            {
+                lock (m_ScanLock)
+                {
+                    pending = (pending == invokeId) ? "" : pending;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Sends the response under the pending scan's invoke id, which is then no longer pending.
+        /// </summary>
+        private void EndScan(ref string pending, string response)
+        {
+            string invokeId;
+            lock (m_ScanLock)
+            {
+                invokeId = pending;
+                pending = "";
+            }
+            SendScanResponse(invokeId, response);
         }
 
         private void SendScanResponse(string invokeId, string response)

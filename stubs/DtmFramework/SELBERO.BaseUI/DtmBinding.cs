@@ -263,6 +263,19 @@ namespace SELBERO.BaseUI
             }
         }
 
+        /// <summary>
+        /// Ends the old binding (may be null) and binds owner to dtm anew; null when there is no
+        /// DTM or the owner is disposed.
+        /// </summary>
+        public static DtmBinding Renew(DtmBinding old, Control owner, CWBaseDTM dtm, Action onLanguage)
+        {
+            if (old != null)
+            {
+                old.Dispose();
+            }
+            return (dtm != null && !owner.IsDisposed) ? new DtmBinding(owner, dtm, onLanguage) : null;
+        }
+
         public static void Bind(Control control, CWBaseDTM dtm)
         {
             if (control is IDtmBoundControl)

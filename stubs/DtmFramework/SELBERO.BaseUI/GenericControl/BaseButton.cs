@@ -74,17 +74,8 @@ namespace SELBERO.BaseUI.GenericControl
 
         private void Rebind()
         {
-            if (m_Binding != null)
-            {
-                m_Binding.Dispose();
-                m_Binding = null;
-            }
-            m_Item = null;
-            if (m_Dtm != null && !IsDisposed)
-            {
-                m_Binding = new DtmBinding(this, m_Dtm, UpdateFromDtm);
-                m_Item = m_Binding.Watch(m_VariableName, UpdateFromDtm);
-            }
+            m_Binding = DtmBinding.Renew(m_Binding, this, m_Dtm, UpdateFromDtm);
+            m_Item = (m_Binding != null) ? m_Binding.Watch(m_VariableName, UpdateFromDtm) : null;
             UpdateFromDtm();
         }
 

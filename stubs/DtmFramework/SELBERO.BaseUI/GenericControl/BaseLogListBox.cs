@@ -51,16 +51,12 @@ namespace SELBERO.BaseUI.GenericControl
 
         private void Rebind()
         {
-            if (m_Binding != null)
-            {
-                m_Binding.Dispose();
-                m_Binding = null;
-            }
-            if (m_Dtm == null || IsDisposed)
+            m_Binding = DtmBinding.Renew(m_Binding, this, m_Dtm, null);
+            DtmBinding binding = m_Binding;
+            if (binding == null)
             {
                 return;
             }
-            DtmBinding binding = new DtmBinding(this, m_Dtm, null);
             DataItemBase item = binding.Find(m_VariableName);
             if (item != null)
             {
@@ -72,7 +68,6 @@ namespace SELBERO.BaseUI.GenericControl
                     binding.Post(() => AppendLine(line));
                 });
             }
-            m_Binding = binding;
         }
 
         private void AppendLine(string line)

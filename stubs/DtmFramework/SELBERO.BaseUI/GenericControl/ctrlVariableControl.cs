@@ -156,17 +156,12 @@ namespace SELBERO.BaseUI.GenericControl
 
         private void Rebind()
         {
-            if (m_Binding != null)
-            {
-                m_Binding.Dispose();
-                m_Binding = null;
-            }
+            m_Binding = DtmBinding.Renew(m_Binding, this, m_Dtm, UpdateFromDtm);
             m_Item = null;
             m_ListItem = null;
             m_ShownList = null;
-            if (m_Dtm != null && !IsDisposed)
+            if (m_Binding != null)
             {
-                m_Binding = new DtmBinding(this, m_Dtm, UpdateFromDtm);
                 m_Item = m_Binding.Watch(m_VariableName, UpdateFromDtm);
                 if (m_ControlType == enumVariableControlType.ComboBox)
                 {

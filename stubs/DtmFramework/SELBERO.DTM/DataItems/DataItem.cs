@@ -130,8 +130,6 @@ namespace SELBERO.DTM.DataItems
                 }
             }
         }
-
-        public T Default { get { return m_Default; } }
         #endregion
 
         public override void ResetToDefault()

@@ -2,7 +2,6 @@
 // parameters, number forms, byte and word helpers, registry values.
 using System;
 using System.Globalization;
-using System.Text;
 using Microsoft.Win32;
 using CWGenericBase;
 
@@ -66,15 +65,7 @@ namespace SELBERO.DTM.General
         /// </summary>
         public static string ByteToHexString(byte[] data)
         {
-            StringBuilder sb = new StringBuilder();
-            if (data != null)
-            {
-                for (int i = 0; i < data.Length; i++)
-                {
-                    sb.Append((i == 0) ? "" : " ").Append(data[i].ToString("X2"));
-                }
-            }
-            return sb.ToString();
+            return BaseFunctions.ConvertByteArrayToString(data);
         }
         #endregion
 

@@ -315,15 +315,7 @@ namespace SELBERO.PF.BaseUi.UI.Container
 
         void IDtmBoundControl.BindDtm(CWBaseDTM dtm)
         {
-            if (m_Binding != null)
-            {
-                m_Binding.Dispose();
-                m_Binding = null;
-            }
-            if (dtm != null && !IsDisposed)
-            {
-                m_Binding = new DtmBinding(this, dtm, UpdateHeadings);
-            }
+            m_Binding = DtmBinding.Renew(m_Binding, this, dtm, UpdateHeadings);
             DtmBinding.BindTree(this, dtm);
             UpdateHeadings();
         }

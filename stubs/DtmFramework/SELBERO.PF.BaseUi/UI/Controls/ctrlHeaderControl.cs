@@ -79,14 +79,9 @@ namespace SELBERO.PF.BaseUi.UI.Controls
 
         private void Rebind()
         {
+            m_Binding = SELBERO.BaseUI.DtmBinding.Renew(m_Binding, this, m_Dtm, UpdateFromDtm);
             if (m_Binding != null)
             {
-                m_Binding.Dispose();
-                m_Binding = null;
-            }
-            if (m_Dtm != null && !IsDisposed)
-            {
-                m_Binding = new SELBERO.BaseUI.DtmBinding(this, m_Dtm, UpdateFromDtm);
                 m_Binding.Watch(m_VariableDeviceName, UpdateFromDtm);
                 m_Binding.Watch(m_VariableDeviceFamily, UpdateFromDtm);
             }
