@@ -40,6 +40,10 @@ namespace FdtFrame
         private string m_LastScan = "";
         private bool m_Released;
         private object m_OutLock = new object();
+        private Thread m_CommandThread;
+        private object m_QuestionLock = new object();
+        private bool m_QuestionOpen;
+        private string m_Answer;
         #endregion
 
         #region Start
@@ -53,8 +57,13 @@ namespace FdtFrame
         public int Run()
         {
             string line;
+            m_CommandThread = Thread.CurrentThread;
             while ((line = Console.In.ReadLine()) != null)
             {
+                if (AnswerQuestion(line))
+                {
+                    continue;
+                }
                 string[] words = line.Trim().Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                 if ((words.Length == 0) || words[0].StartsWith("#"))
                 {
@@ -73,6 +82,7 @@ namespace FdtFrame
                     Print("error: " + ex.Message);
                 }
             }
+            AnswerQuestion(null);
             if ((m_Dtm != null) && !m_Released)
             {
                 Release();
@@ -328,11 +338,16 @@ namespace FdtFrame
         {
             string invokeId = NextInvokeId();
             m_Converter.ConvertTransactionRequest(tinfo);
-            m_Channel.TransactionRequest(invokeId, tinfo.FieldbusFrameRequest);
+            UCProgIrReadTransactionInfo readinfo = tinfo as UCProgIrReadTransactionInfo;
+            // A refused request gets no response, unless the channel gave one before refusing.
+            if (!m_Channel.TransactionRequest(invokeId, tinfo.FieldbusFrameRequest) && !HasResponse(invokeId))
+            {
+                Print(((readinfo != null) ? "read " : "write ") + tinfo.Index + ": refused");
+                return tinfo;
+            }
             string response = WaitResponse(invokeId);
             m_Converter.ConvertDeviceTransactionResponse(tinfo, response);
             Print("response: " + OneLine(response));
-            UCProgIrReadTransactionInfo readinfo = tinfo as UCProgIrReadTransactionInfo;
             string result = (tinfo.CommError != COMMUNICATION_ERROR.NO_COMM_ERROR) ? "error " + tinfo.CommError + " " + tinfo.ErrorInfo
                           : (readinfo != null) ? BaseFunctions.ConvertByteArrayToString(readinfo.DataResponse) : "ok";
             Print(((readinfo != null) ? "read " : "write ") + tinfo.Index + ": " + result);
@@ -408,6 +423,14 @@ namespace FdtFrame
             }
         }
 
+        private bool HasResponse(string invokeId)
+        {
+            lock (m_Responses)
+            {
+                return m_Responses.ContainsKey(invokeId);
+            }
+        }
+
         private string WaitResponse(string invokeId)
         {
             DateTime end = DateTime.Now.AddMilliseconds(CRESPONSE_TIMEOUT_MS);
@@ -449,15 +472,56 @@ namespace FdtFrame
         }
 
         /// <summary>
-        /// Prints the question and takes the next input line as the answer.
+        /// Prints the question and takes the next input line as the answer: the command thread
+        /// reads it itself; another thread (a GUI button) gets it from the command loop.
         /// </summary>
         public bool UserDialog(string systemTag, string question)
         {
-            Print("question: " + question + " (yes/no)");
-            string answer = Console.In.ReadLine();
+            string answer;
+            if (Thread.CurrentThread == m_CommandThread)
+            {
+                Print("question: " + question + " (yes/no)");
+                answer = Console.In.ReadLine();
+            }
+            else
+            {
+                lock (m_QuestionLock)
+                {
+                    m_QuestionOpen = true;
+                    Print("question: " + question + " (yes/no)");
+                    while (m_QuestionOpen)
+                    {
+                        Monitor.Wait(m_QuestionLock);
+                    }
+                    answer = m_Answer;
+                }
+            }
             bool yes = (answer != null) && answer.Trim().StartsWith("y", StringComparison.OrdinalIgnoreCase);
             Print("answer: " + (yes ? "yes" : "no"));
             return yes;
+        }
+
+        /// <summary>
+        /// Hands the input line to a question that another thread has open and waits until the
+        /// GUI action that asked has ended; false when no question is open.
+        /// </summary>
+        private bool AnswerQuestion(string line)
+        {
+            lock (m_QuestionLock)
+            {
+                if (!m_QuestionOpen)
+                {
+                    return false;
+                }
+                m_Answer = line;
+                m_QuestionOpen = false;
+                Monitor.PulseAll(m_QuestionLock);
+            }
+            if (m_GuiHost != null)
+            {
+                m_GuiHost.Invoke(new MethodInvoker(() => { }));
+            }
+            return true;
         }
         #endregion
 
