@@ -339,10 +339,11 @@ namespace FdtFrame
             string invokeId = NextInvokeId();
             m_Converter.ConvertTransactionRequest(tinfo);
             UCProgIrReadTransactionInfo readinfo = tinfo as UCProgIrReadTransactionInfo;
+            string title = ((readinfo != null) ? "read " : "write ") + tinfo.Index;
             // A refused request gets no response, unless the channel gave one before refusing.
             if (!m_Channel.TransactionRequest(invokeId, tinfo.FieldbusFrameRequest) && !HasResponse(invokeId))
             {
-                Print(((readinfo != null) ? "read " : "write ") + tinfo.Index + ": refused");
+                Print(title + ": refused");
                 return tinfo;
             }
             string response = WaitResponse(invokeId);
@@ -350,7 +351,7 @@ namespace FdtFrame
             Print("response: " + OneLine(response));
             string result = (tinfo.CommError != COMMUNICATION_ERROR.NO_COMM_ERROR) ? "error " + tinfo.CommError + " " + tinfo.ErrorInfo
                           : (readinfo != null) ? BaseFunctions.ConvertByteArrayToString(readinfo.DataResponse) : "ok";
-            Print(((readinfo != null) ? "read " : "write ") + tinfo.Index + ": " + result);
+            Print(title + ": " + result);
             return tinfo;
         }
 
