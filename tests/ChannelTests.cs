@@ -1,6 +1,7 @@
 using System.Linq;
 using CWBaseDefinitions;
 using Jigfdt.Fdt100;
+using SELBERO.PF.UCProgIrUSB.UCProgIr;
 using SELBERO.PROTOCOL.UCPROGIR.Communication;
 using Xunit;
 
@@ -113,6 +114,25 @@ namespace UCProgIrUSB.Tests
                 Assert.False(((IFdtChannelScan)frame.Channel).CancelAction("s3"));
                 frame.Read(11);
                 Assert.Equal(2, frame.ScanResponses.Count);
+            }
+        }
+
+        [Fact]
+        public void GatewayReadIdGivesTheRequestedIdentity()
+        {
+            TestFrame.SetDevice("adapter A1\nid 4 0042\nid 5 2.3\n");
+            uint handle = 0;
+            byte openMode = UCProgIrGatewayUSB.OPENMODE_IN_GET_FIRST;
+            byte[] name = new byte[255];
+            Assert.Equal(UCProgIrGatewayUSB.ERR_NONE, UCProgIrGatewayUSB.GatewayOpen(ref handle, (byte)name.Length, name, ref openMode));
+            try
+            {
+                Assert.Equal("0042", UCProgIrGatewayUSB.GatewayReadID(handle, UCProgIrGatewayUSB.GATEWAY_ID_DEVICE_SERIAL));
+                Assert.Equal("2.3", UCProgIrGatewayUSB.GatewayReadID(handle, UCProgIrGatewayUSB.GATEWAY_ID_DEVICE_VERSION));
+            }
+            finally
+            {
+                UCProgIrGatewayUSB.GatewayClose(handle);
             }
         }
 

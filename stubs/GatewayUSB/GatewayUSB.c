@@ -25,6 +25,7 @@
 #define ERR_HANDLE_INVALID        0x04
 #define ERR_BUFFER_TOO_SMALL      0x05
 #define ERR_MESSAGE_TOO_LONG      0x06
+#define ERR_CMD_IDX_INVALID       0x0A
 #define ERR_GATEWAY_NOT_FOUND     0x10
 #define ERR_GATEWAY_IN_USE        0x11
 #define ERR_GATEWAY_NOT_OPEN      0x12
@@ -42,6 +43,7 @@
 #define MAX_ADAPTERS     16
 #define MAX_NAME         64     /* including the NUL */
 #define MAX_PARAMS       64
+#define ID_COUNT         6      /* identity strings 0 (USB VID) to 5 (device version) */
 #define MAX_VALUE        250    /* IRDA_MAX_PAYLOAD */
 #define MAX_FRAME        (MAX_VALUE + 4)
 #define HANDLE_BASE      0x100
@@ -74,6 +76,7 @@ typedef struct
     ParamTable params;
     uint16_t silentIndexes[MAX_PARAMS];
     int silentCount;
+    char ids[ID_COUNT][MAX_NAME];
 } DeviceConfig;
 
 /* One played adapter and the device in front of it; the handle is HANDLE_BASE + slot. */
@@ -213,6 +216,11 @@ static void parse_config_line(char *line)
              && parse_hex(value, 0x3FF, &number))
     {
         g_config.silentIndexes[g_config.silentCount++] = (uint16_t)number;
+    }
+    else if (strcasecmp(keyword, "id") == 0 && parse_hex(value, ID_COUNT - 1, &number)
+             && (value = strtok_r(NULL, " \t\r\n", &save)) != NULL)
+    {
+        snprintf(g_config.ids[number], MAX_NAME, "%s", value);
     }
 }
 
@@ -424,6 +432,31 @@ EXPORT uint32_t GatewayClose(uint32_t Handle)
         adapter->linkOpen = 0;
         adapter->replyLength = 0;
         result = ERR_NONE;
+    }
+    pthread_mutex_unlock(&g_lock);
+    return result;
+}
+
+/* Copies identity string Index with its NUL; BufferSize gives the room and returns the length. */
+EXPORT uint32_t GatewayReadID(uint32_t Handle, uint8_t Index, uint8_t *BufferSize, uint8_t *Buffer)
+{
+    uint32_t result = ERR_HANDLE_INVALID;
+
+    pthread_mutex_lock(&g_lock);
+    AdapterState *adapter = find_open_adapter(Handle);
+    if (adapter != NULL && Index >= ID_COUNT)
+    {
+        result = ERR_CMD_IDX_INVALID;
+    }
+    else if (adapter != NULL)
+    {
+        size_t length = strlen(g_config.ids[Index]) + 1;
+        result = length > *BufferSize ? ERR_BUFFER_TOO_SMALL : ERR_NONE;
+        if (result == ERR_NONE)
+        {
+            memcpy(Buffer, g_config.ids[Index], length);
+        }
+        *BufferSize = (uint8_t)length;
     }
     pthread_mutex_unlock(&g_lock);
     return result;

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
+using SELBERO.PF.UCProgIrUSB.UCProgIr.Exceptions;
 
 namespace SELBERO.PF.UCProgIrUSB.UCProgIr
 {
@@ -333,14 +334,18 @@ namespace SELBERO.PF.UCProgIrUSB.UCProgIr
 
         /// <summary>
         /// Reads an identity string into a 255-byte buffer and returns the text up to the first
-        /// NUL.
+        /// NUL. An error code of the native call is thrown as UCProgIrExceptionErrorCode.
         /// </summary>
         public static String GatewayReadID(UInt32 hdl, Byte id)
         {
             String s = "";
             Byte firstLen = 0xFF;
             Byte[] bEmpty = new byte[0xFF];
-            GatewayReadID(hdl,  UCProgIrGatewayUSB.GATEWAY_ID_DEVICE_VERSION, ref firstLen, bEmpty);
+            UInt32 ret = GatewayReadID(hdl,  id, ref firstLen, bEmpty);
+            if (ret != UCProgIrGatewayUSB.ERR_NONE)
+            {
+                throw new UCProgIrExceptionErrorCode(ret, "GatewayReadID");
+            }
             String[] versSplit = System.Text.Encoding.ASCII.GetString(bEmpty).Split('\0');
             if (versSplit.Length > 0) s = versSplit[0];
 
