@@ -125,6 +125,7 @@ public class DtmComm : CWBaseCommunicationComm
 		catch (Exception ex)
 		{
 			Tracer.Exception(TRACE_MODULE.USER5, ex);
+			success = false;
 		}
 		return success;
 	}
