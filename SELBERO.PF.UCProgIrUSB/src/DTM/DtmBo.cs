@@ -81,7 +81,7 @@ public class DtmBo : BaseBo
 	/// </summary>
 	private void SetAvailablePorts()
 	{
-		List<UCProgIrDeviceDescription> l = UCProgIrDeviceDescription.FactoryGetDeviceList();
+		List<UCProgIrDeviceDescription> deviceCol = UCProgIrDeviceDescription.FactoryGetDeviceList();
 		bool found = false;
 		string prevport = GetObject(DATASET.DEVICE, (int)VAR.VarPort).String;
 		// The item list is built as "value=label|" pairs; the leading empty value stands for "use
@@ -95,7 +95,7 @@ public class DtmBo : BaseBo
 		}
 		else
 		{
-			foreach (UCProgIrDeviceDescription ucd in l)
+			foreach (UCProgIrDeviceDescription ucd in deviceCol)
 				if (ucd.SerialNumber == prevport)
 				{
 					found = true;
@@ -108,7 +108,7 @@ public class DtmBo : BaseBo
 		{
 			newvalue += prevport + "=" + prevport + " (NOT AVAILABLE)|";
 		}
-		foreach (UCProgIrDeviceDescription ucd in l)
+		foreach (UCProgIrDeviceDescription ucd in deviceCol)
 		{
 			newvalue += ucd.SerialNumber + "=" + ucd.DisplayName + "|";
 		}

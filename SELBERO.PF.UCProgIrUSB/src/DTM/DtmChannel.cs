@@ -56,8 +56,7 @@ namespace SELBERO.PF.UCProgIrUSB.DTM
 			bool res = false;
 			if (XMLConverter is UCProgIrXMLConverter)
 			{
-				UCProgIrBaseTransactionInfo info = null;
-				info = (XMLConverter as UCProgIrXMLConverter).ConvertTransactionRequest(this, invokeId, fieldbusFrame) as UCProgIrBaseTransactionInfo;
+				UCProgIrBaseTransactionInfo info = (XMLConverter as UCProgIrXMLConverter).ConvertTransactionRequest(this, invokeId, fieldbusFrame) as UCProgIrBaseTransactionInfo;
 				res = info != null;
 				if (res)
 				{
@@ -69,8 +68,7 @@ namespace SELBERO.PF.UCProgIrUSB.DTM
 
 		protected override bool HandleIFdtChannelSubTopology_ValidateAddChild(string childsystemTag)
 		{
-			bool result = false;
-			result = base.HandleIFdtChannelSubTopology_ValidateAddChild(childsystemTag);
+			bool result = base.HandleIFdtChannelSubTopology_ValidateAddChild(childsystemTag);
 			if (result)
 			{
 				string[] childnodes = null;
@@ -264,8 +262,7 @@ namespace SELBERO.PF.UCProgIrUSB.DTM
 				// XML.
 				if (invokeid == IFdtChannelScanInvokeId)
 				{	//answer to scanidentification
-					string response = "";
-					response = "<?xml version=\"1.0\"?>\n<FDT xmlns=\"x-schema:FDTUCProgIrScanIdentSchema.xml\" xmlns:ident=\"x-schema:FDTUCProgIrIdentSchema.xml\" xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\">\n" +
+					string response = "<?xml version=\"1.0\"?>\n<FDT xmlns=\"x-schema:FDTUCProgIrScanIdentSchema.xml\" xmlns:ident=\"x-schema:FDTUCProgIrIdentSchema.xml\" xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\">\n" +
 								 "<ScanIdentifications fdt:busCategory=\"B029D3CD-2147-4259-9950-926DB57E9323\" resultState=\"final\">\n";
 					//
 					if (deviceid != null && manufacturerid != null)

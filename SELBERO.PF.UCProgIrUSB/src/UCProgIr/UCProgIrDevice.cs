@@ -217,22 +217,22 @@ namespace SELBERO.PF.UCProgIrUSB.UCProgIr
                     // The native length is a byte, so the buffer capacity is clamped to 255. It
                     // must be reset before each call because the call overwrites it with the
                     // received length.
-                    byte asef = buffer.Length > byte.MaxValue ? byte.MaxValue : (byte)buffer.Length;
-                    UInt32 errVal = UCProgIrGatewayUSB.IrDAReceiveData(m_USBHandle, ref asef, buffer);
+                    byte reclength = buffer.Length > byte.MaxValue ? byte.MaxValue : (byte)buffer.Length;
+                    UInt32 errVal = UCProgIrGatewayUSB.IrDAReceiveData(m_USBHandle, ref reclength, buffer);
 
                     // Only one retry is made after a successful reconnect. A second failure is
                     // reported as is.
                     if (CheckReconnect(errVal))
                     {
-                        asef = buffer.Length > byte.MaxValue ? byte.MaxValue : (byte)buffer.Length;
-                        errVal = UCProgIrGatewayUSB.IrDAReceiveData(m_USBHandle, ref asef, buffer);
+                        reclength = buffer.Length > byte.MaxValue ? byte.MaxValue : (byte)buffer.Length;
+                        errVal = UCProgIrGatewayUSB.IrDAReceiveData(m_USBHandle, ref reclength, buffer);
                     }
 
                     switch (errVal)
                     {
                         case UCProgIrGatewayUSB.ERR_NONE:
-                            recdata = new byte[asef];
-                            for (int i = 0; i < asef; i++)
+                            recdata = new byte[reclength];
+                            for (int i = 0; i < reclength; i++)
                             {
                                 recdata[i] = buffer[i];
                             }

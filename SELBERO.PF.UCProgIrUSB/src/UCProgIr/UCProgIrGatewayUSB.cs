@@ -339,15 +339,15 @@ namespace SELBERO.PF.UCProgIrUSB.UCProgIr
         public static String GatewayReadID(UInt32 hdl, Byte id)
         {
             String s = "";
-            Byte firstLen = 0xFF;
-            Byte[] bEmpty = new byte[0xFF];
-            UInt32 ret = GatewayReadID(hdl,  id, ref firstLen, bEmpty);
+            Byte bufferSize = 0xFF;
+            Byte[] buffer = new byte[0xFF];
+            UInt32 ret = GatewayReadID(hdl,  id, ref bufferSize, buffer);
             if (ret != UCProgIrGatewayUSB.ERR_NONE)
             {
                 throw new UCProgIrExceptionErrorCode(ret, "GatewayReadID");
             }
-            String[] versSplit = System.Text.Encoding.ASCII.GetString(bEmpty).Split('\0');
-            if (versSplit.Length > 0) s = versSplit[0];
+            String[] idSplit = System.Text.Encoding.ASCII.GetString(buffer).Split('\0');
+            if (idSplit.Length > 0) s = idSplit[0];
 
             return s;
         }

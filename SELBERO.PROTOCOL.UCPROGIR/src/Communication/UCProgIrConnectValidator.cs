@@ -172,8 +172,7 @@ namespace SELBERO.PROTOCOL.UCPROGIR.Communication
                    // before the error event is raised, and the finish callback reports false.
                    if (strErrorMessage != "")
                    {
-                       string strErrorInfo = "";
-                       strErrorInfo = ToolFunctions.GetLabel(this.m_Dtm.Resource, "GLOBAL", UCProgIrConsts.CMSG_DEVICENOTCOMPATIBLE, "", this.m_Dtm.DtmDeviceName + "|" + strErrorMessage, false);
+                       string strErrorInfo = ToolFunctions.GetLabel(this.m_Dtm.Resource, "GLOBAL", UCProgIrConsts.CMSG_DEVICENOTCOMPATIBLE, "", this.m_Dtm.DtmDeviceName + "|" + strErrorMessage, false);
                        this.m_Dtm.CommModule.DisconnectRequest();
                        this.m_Dtm.Events.OnErrorMessage(strErrorInfo);
                    }

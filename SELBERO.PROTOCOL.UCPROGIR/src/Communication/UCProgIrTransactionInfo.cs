@@ -31,19 +31,18 @@ namespace SELBERO.PROTOCOL.UCPROGIR.Communication
     {
         private byte[] m_DataRequest;
 
-        public static UCProgIrWriteTransactionInfo MakeWriteTransaction(string commref, ushort readindex, byte[] datarequest)
+        public static UCProgIrWriteTransactionInfo MakeWriteTransaction(string commref, ushort writeindex, byte[] datarequest)
         {
-            return new UCProgIrWriteTransactionInfo(commref, readindex, datarequest);
+            return new UCProgIrWriteTransactionInfo(commref, writeindex, datarequest);
         }
 
         /// <summary>
         /// The string is sent as UTF-8 bytes without a byte-order mark, e.g. "AB" becomes the two
         /// bytes 0x41, 0x42.
         /// </summary>
-        public static UCProgIrWriteTransactionInfo MakeWriteTransaction(string commref, ushort readindex, string datarequest)
+        public static UCProgIrWriteTransactionInfo MakeWriteTransaction(string commref, ushort writeindex, string datarequest)
         {
-            UTF8Encoding Encoder = new UTF8Encoding();
-            return new UCProgIrWriteTransactionInfo(commref, readindex, Encoder.GetBytes(datarequest));
+            return new UCProgIrWriteTransactionInfo(commref, writeindex, (new UTF8Encoding()).GetBytes(datarequest));
         }
 
         UCProgIrWriteTransactionInfo(string commref, ushort writeindex, byte[] writerequest) : base(commref, writeindex)

@@ -33,10 +33,9 @@ namespace SELBERO.PROTOCOL.UCPROGIR.Genral
             {
                 try
                 {
-                    String str1 = AppDomain.CurrentDomain.FriendlyName;
                     // The file name follows the AppDomain friendly name, e.g. "Tool.exe" gives
                     // C:\TEMP\Tool.LOG.
-                    m_LogFile = Path.Combine(@"C:\TEMP",System.IO.Path.GetFileNameWithoutExtension(str1) + ".LOG");
+                    m_LogFile = Path.Combine(@"C:\TEMP",System.IO.Path.GetFileNameWithoutExtension(AppDomain.CurrentDomain.FriendlyName) + ".LOG");
                     File.Delete(m_LogFile);
                     m_LogAvailable = true;
                 }
