@@ -7,6 +7,7 @@ using SELBERO.DTM.Functions;
 using SELBERO.DTM.General;
 using SELBERO.DTM.Printing;
 using SELBERO.PF.UCProgIrUSB.UCProgIr;
+using SELBERO.PROTOCOL.UCPROGIR.Communication;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,7 +32,7 @@ public class DtmBo : BaseBo
 		m_DtmBusCategoryList = new List<DeviceBusCategory>();
 		// This bus category GUID must match the busCategory written into scan identification
 		// responses by the channel.
-		m_DtmBusCategoryList.Add(new DeviceBusCategory("B029D3CD-2147-4259-9950-926DB57E9323", "UC-PROG-IR", enumCommunicationType.Serial));
+		m_DtmBusCategoryList.Add(new DeviceBusCategory(UCProgIrConsts.CPROTID_UCPROGIR, "UC-PROG-IR", enumCommunicationType.Serial));
 	}
 	#endregion
 

@@ -159,7 +159,7 @@ namespace SELBERO.PF.UCProgIrUSB.DTM
 			// This bus category GUID must stay identical to the protocol id given to the channel
 			// in InitializeChannels, or the catalogue entry and the channel would describe
 			// different protocols.
-			info.AddBusCategory("B029D3CD-2147-4259-9950-926DB57E9323", CCHANNEL_NAME, COMMTYPE.POINT_TO_POINT);
+			info.AddBusCategory(UCProgIrConsts.CPROTID_UCPROGIR, CCHANNEL_NAME, COMMTYPE.POINT_TO_POINT);
 			info.AddLanguage (LANGUAGE_ID.ENGLISH_US);
 			info.AddLanguage (LANGUAGE_ID.GERMAN_DE);
 			// The null check comes first because the else branch above also accepts a null
@@ -299,7 +299,7 @@ namespace SELBERO.PF.UCProgIrUSB.DTM
 			// The only channel, point-to-point, named after CCHANNEL_NAME. CommModule and BOModule
 			// are the components passed to InitializeComponents, so this runs only after they are
 			// set. The protocol GUID must match the bus category in GetDTMInfo.
-			AddChannel ( new DtmChannel (DtmConsts.CCHANNEL_NAME, this, CommModule, BOModule, new string[] { "B029D3CD-2147-4259-9950-926DB57E9323" }) );
+			AddChannel ( new DtmChannel (DtmConsts.CCHANNEL_NAME, this, CommModule, BOModule, new string[] { UCProgIrConsts.CPROTID_UCPROGIR }) );
 		    // Always reports success, so channel setup never makes InitializeComponents fail.
 		    return (true);
 		}

@@ -481,7 +481,7 @@ namespace SELBERO.PF.UCProgIrUSB.UCProgIr
 
                             // Replies shorter than 4 or longer than 250 bytes are rejected before
                             // any byte is read from them.
-                            if (readdata.Length < 4 || readdata.Length > 250)
+                            if (readdata.Length < 4 || readdata.Length > UCProgIrGatewayUSB.IRDA_MAX_PAYLOAD)
                                 ex = new Exception("UC-Prog-Ir error: Received blocklength (4..250) invalid: length = " + readdata.Length.ToString());
                             else if ((readdata[0] & 0x08) == 0x08)
                             {

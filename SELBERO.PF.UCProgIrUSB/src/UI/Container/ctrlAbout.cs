@@ -16,7 +16,7 @@ namespace SELBERO.PF.UCProgIrUSB.UI.Container
     /// changing them breaks existing registrations.
     /// </summary>
     [ComVisible(true),
-     Guid("D3EFF7D8-2F76-4448-B7DF-1AF43E3427C4"),
+     Guid(DtmConsts.CGUI_CLASSID_ABOUT),
      ProgId("PFUCPROGIrUsbDtm.AboutControl")]
     public class ctrlAbout : FDTBaseContainerControl
     {

@@ -24,7 +24,7 @@ namespace SELBERO.PF.UCProgIrUSB.UI.Container
     /// them stable.
     /// </summary>
     [ComVisible(true),
-     Guid("FF330EB6-D263-40EA-9C06-DAA7A8E2FF56"),
+     Guid(DtmConsts.CGUI_CLASSID_CONFIGURATION),
      ProgId("PFUCPROGIrUsbDtm.ConfigurationControl")]
     public class ctrlConfiguration : ctrlBaseContainerWithTree
     {

@@ -17,7 +17,7 @@ namespace SELBERO.PF.UCProgIrUSB.UI.Container
     /// stable.
     /// </summary>
     [ComVisible(true),
-     Guid("C21509EF-D79E-4060-A17F-F8161FD19145"),
+     Guid(DtmConsts.CGUI_CLASSID_MONITOR),
      ProgId("PFUCPROGIrUsbDtm.MonitorControl")]
     public class ctrlMonitor : FDTBaseContainerControl
     {
